@@ -1,0 +1,100 @@
+using UnityEngine;
+using System;
+
+public class RestlessEarningManager : MonoBehaviour {
+
+    #region "Managers"
+    [Header("Managers")]
+    public GameController GC;
+    public PlayerPrefsManager PPM;
+    public TextManager TM;
+    #endregion
+
+    #region "Canvas Group"
+    [Header("Canvas Group")]
+    public CanvasGroup EARNINGPANEL_CG;
+    #endregion
+
+    #region "Settings"
+    [Header("Settings")]
+    public int maxEarnedCoins;
+    #endregion
+
+    private DateTime exitDateTime;
+    private DateTime backDateTime;
+    private int minutsElapsed;
+    private int coinsEarned;
+
+    public static bool offlineEarningPanelActive;
+
+    private void Start() {
+        backDateTime = DateTime.Now;
+        long temp;
+        if (!long.TryParse (PPM.LoadExitTime (), out temp)) {
+            temp = backDateTime.ToBinary ();
+        }
+        exitDateTime = DateTime.FromBinary (temp);
+
+        TimeSpan difference = backDateTime.Subtract(exitDateTime);
+        minutsElapsed = (int)difference.TotalMinutes;
+        if (minutsElapsed > 0) {
+            Invoke ("ShowOfflinePanel", 1.0f);
+            offlineEarningPanelActive = true;
+        } else {
+            offlineEarningPanelActive = false;
+            GC.DisableCG (EARNINGPANEL_CG);
+        }
+
+        InvokeRepeating ("SaveTimeEachMinut", 1.0f, 60.0f);
+        
+    }
+
+    private void ShowOfflinePanel() {
+        GC.EnableCG (EARNINGPANEL_CG);
+
+        coinsEarned = (UpgradeManager.restlessMultiplier * minutsElapsed < maxEarnedCoins ? UpgradeManager.restlessMultiplier * minutsElapsed : maxEarnedCoins);
+        TM.UpdateOfflinePanelTexts (coinsEarned);
+    }
+
+    public void CollectCoins() {
+        GC.DisableCG (EARNINGPANEL_CG);
+        GameController.COINS += coinsEarned;
+        PPM.SaveCoinsAmount (GameController.COINS);
+
+
+        // The time after collecting earnings
+        exitDateTime = DateTime.Now;
+        PPM.SaveExitTime (exitDateTime.ToBinary().ToString ());
+
+        TM.UpdateGameTexts ();
+        Invoke ("EnableSpinning", 0.2f);
+    }
+
+    private void SaveTimeEachMinut() {
+        exitDateTime = DateTime.Now;
+        PPM.SaveExitTime (exitDateTime.ToBinary().ToString ());
+    }
+
+    private void EnableSpinning() {
+        offlineEarningPanelActive = false;
+    }
+
+    void Update() {
+        // Maybe Close button on android device is pressed
+        if (Input.GetKeyDown (KeyCode.Escape)) {
+            exitDateTime = System.DateTime.Now;
+            PPM.SaveExitTime (exitDateTime.ToBinary ().ToString ());
+            Application.Quit ();
+        }
+    }
+
+    private void SaveDateTime() {
+        exitDateTime = DateTime.Now;
+        PPM.SaveExitTime (exitDateTime.ToBinary().ToString ());
+    }
+
+    void OnApplicationQuit() {
+        exitDateTime = DateTime.Now;
+        PPM.SaveExitTime (exitDateTime.ToBinary().ToString ());
+    }
+}
