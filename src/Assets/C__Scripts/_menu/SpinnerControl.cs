@@ -48,7 +48,7 @@ public class SpinnerControl : MonoBehaviour
     void Update()
     {
         //If spin is over and the spin to end reward button has not been shown yet
-        if (GameController.GameState == GameController.GameStates.GAME && !EndSpinningButton.activeSelf && swipesLeft == 0)
+        if (GameController.GameState == GameController.State.GAME && !EndSpinningButton.activeSelf && swipesLeft == 0)
             EndSpinningButton.SetActive(true);
         else if (swipesLeft > 0)
             EndSpinningButton.SetActive(false);

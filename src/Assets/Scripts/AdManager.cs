@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class AdManager : MonoBehaviour
+{
+    public static int gameoverCounter;
+}
