@@ -11,7 +11,7 @@ using Xunit;
 public class JobTests
 {
     // A new phone: an empty data folder, prefs that the test sets before the launch, and the launch.
-    public static Game Launch(Action setPrefs = null, string dataPath = null)
+    internal static Game Launch(Action setPrefs = null, string dataPath = null)
     {
         var game = new Game(dataPath ?? Path.Combine(Path.GetTempPath(), "fidget-test-" + Guid.NewGuid()));
         SpinnerControl.angularVelocity = 0; // a static that only a new process resets
@@ -21,8 +21,8 @@ public class JobTests
         return game;
     }
 
-    public static string Text(Game game, string name) => game.Get<Text>(name).text;
-    public static void Do(Game game, params string[] lines) { foreach (var line in lines) game.Do(line); }
+    internal static string Text(Game game, string name) => game.Get<Text>(name).text;
+    internal static void Do(Game game, params string[] lines) { foreach (var line in lines) game.Do(line); }
 
     [Fact]
     public void StartsWithTheHostsParameters()
