@@ -51,15 +51,15 @@ public class Game
             Add("Spinner" + i, "Preview" + i, typeof(Image));
             Add("Spinner" + i, "Buy" + i, typeof(Image), typeof(Button));
         }
-        Add("SPEED_CG", "SpeedLevelText SpeedExplainText ActualSpeedText UpgradeSpeedText UpgradeSpeedPriceText", typeof(Text));
-        Add("SPEED_CG", "PurchaseSpeedButton", typeof(Image), typeof(Button));
-        Add("PurchaseSpeedButton", "UpgradeText1", typeof(Text));
-        Add("GREASE_CG", "GreaseLevelText GreaseExplainText ActualGreaseText UpgradeGreaseText UpgradeGreasePriceText", typeof(Text));
-        Add("GREASE_CG", "PurchaseGreaseButton", typeof(Image), typeof(Button));
-        Add("PurchaseGreaseButton", "UpgradeText2", typeof(Text));
-        Add("RESTLESS_CG", "RestlessLevelText ActualRestlessText UpgradeRestlessText UpgradeRestlessPriceText EarnEachMinuteText", typeof(Text));
-        Add("RESTLESS_CG", "PurchaseRestlessButton", typeof(Image), typeof(Button));
-        Add("PurchaseRestlessButton", "UpgradeText3", typeof(Text));
+        foreach (var (upgrade, texts, label) in new[] {
+            ("Speed", "SpeedLevelText SpeedExplainText ActualSpeedText UpgradeSpeedText UpgradeSpeedPriceText", "UpgradeText1"),
+            ("Grease", "GreaseLevelText GreaseExplainText ActualGreaseText UpgradeGreaseText UpgradeGreasePriceText", "UpgradeText2"),
+            ("Restless", "RestlessLevelText ActualRestlessText UpgradeRestlessText UpgradeRestlessPriceText EarnEachMinuteText", "UpgradeText3") })
+        {
+            Add(upgrade.ToUpper() + "_CG", texts, typeof(Text));
+            Add(upgrade.ToUpper() + "_CG", "Purchase" + upgrade + "Button", typeof(Image), typeof(Button));
+            Add("Purchase" + upgrade + "Button", label, typeof(Text));
+        }
         Add("SETTINGS_CG", "RateImage ShareImage SoundImage", typeof(Image), typeof(Button));
         Add("Canvas", "SoundGameObject");
         Add("SoundGameObject", "PurchaseUpgradeSound OpenShopPanelSound", typeof(AudioSource));
@@ -183,24 +183,26 @@ public class Game
     // What the screen shows, one line for the game and one for each panel, then what the host was asked.
     public string Screen()
     {
-        var lines = new List<List<string>>();
-        Show(canvas, null, lines);
-        var spinner = Get<Image>("SpinnerImage").sprite?.texture;
-        lines.Add(new List<string> { "spinner: " + activity.ImageName(spinner?.image), "background: " + activity.ImageName(Get<Image>("BackgroundImage").sprite?.texture?.image),
-            Get<Image>("SoundImage").sprite.name, $"multiplier bar {Get<Image>("MultiplierImage").fillAmount:P0}", $"level bar {Get<Image>("LevelFillImage").fillAmount:P0}" });
-        lines.Add(Engine.Reports.Select(r => "host: " + r).ToList());
+        var panels = new List<(string header, List<string> texts)>();
+        Show(canvas, null, panels);
+        var lines = panels.Select(p => p.header + " " + string.Join(" | ", p.texts)).ToList();
+        lines.Add(string.Join(" | ", "spinner: " + activity.ImageName(Get<Image>("SpinnerImage").sprite?.texture?.image),
+            "background: " + activity.ImageName(Get<Image>("BackgroundImage").sprite?.texture?.image), Get<Image>("SoundImage").sprite.name,
+            $"multiplier bar {Get<Image>("MultiplierImage").fillAmount:P0}", $"level bar {Get<Image>("LevelFillImage").fillAmount:P0}"));
+        lines.AddRange(Engine.Reports.Select(r => "host: " + r));
         Engine.Reports.Clear();
-        return string.Join("\n", lines.Where(l => l.Count > 0).Select(l => l[0].EndsWith(":") ? l[0] + " " + string.Join(" | ", l.Skip(1)) : string.Join(" | ", l)));
+        return string.Join("\n", lines);
     }
 
-    void Show(GameObject g, List<string> line, List<List<string>> lines)
+    void Show(GameObject g, List<string> texts, List<(string header, List<string> texts)> panels)
     {
         if (Hidden(g)) return;
-        if (line == null || g.GetComponent<CanvasGroup>() != null || g.GetComponent<ShopManager>() != null)
-            lines.Add(line = new List<string> { (line == null ? "screen" : g.name) + (g.GetComponent<ShopManager>() != null ? $" {Hex(g.GetComponent<Image>().color)}" : "") + ":" });
+        var shop = g.GetComponent<ShopManager>() != null;
+        if (texts == null || shop || g.GetComponent<CanvasGroup>() != null)
+            panels.Add(((texts == null ? "screen" : g.name) + (shop ? " " + Hex(g.GetComponent<Image>().color) : "") + ":", texts = new List<string>()));
         var text = g.GetComponent<Text>()?.text;
-        if (!string.IsNullOrEmpty(text)) line.Add(text);
-        for (int i = 0; i < g.transform.childCount; i++) Show(g.transform.GetChild(i).gameObject, line, lines);
+        if (!string.IsNullOrEmpty(text)) texts.Add(text);
+        for (int i = 0; i < g.transform.childCount; i++) Show(g.transform.GetChild(i).gameObject, texts, panels);
     }
 
     public static string Hex(Color32 c) => $"#{c.r:X2}{c.g:X2}{c.b:X2}";
