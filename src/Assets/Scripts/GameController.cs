@@ -71,18 +71,18 @@ public class GameController : MonoBehaviour
     }
 
     void initGame () {
-        AndroidJavaClass androidJavaClass = new AndroidJavaClass ("com.unity3d.player.UnityPlayer");
-        AndroidJavaObject androidJavaObject = androidJavaClass.GetStatic<AndroidJavaObject> ("currentActivity");
+        AndroidJavaClass unityPlayer = new AndroidJavaClass ("com.unity3d.player.UnityPlayer");
+        AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject> ("currentActivity");
 
         // Spinner Image
-        AndroidJavaObject spinnerJavaObject = androidJavaObject.Call<AndroidJavaObject> ("getByteArray", 0);
+        AndroidJavaObject spinnerJavaObject = currentActivity.Call<AndroidJavaObject> ("getByteArray", 0);
         byte[] 	spinnerByteImage = AndroidJNIHelper.ConvertFromJNIArray<byte[]> (spinnerJavaObject.GetRawObject ());
         Texture2D tex = new Texture2D (64, 64, TextureFormat.ARGB32, false);
         tex.LoadImage (spinnerByteImage);
         SpinnerImage.sprite = Sprite.Create (tex, new Rect (0.0f, 0.0f, tex.width, tex.height), new Vector2 (0.5f, 0.5f), 100.0f);
 
         // Background Image
-        AndroidJavaObject backgroundJavaObject = androidJavaObject.Call<AndroidJavaObject> ("getBackground");
+        AndroidJavaObject backgroundJavaObject = currentActivity.Call<AndroidJavaObject> ("getBackground");
         byte[] 	backgroundByteImage = AndroidJNIHelper.ConvertFromJNIArray<byte[]> (backgroundJavaObject.GetRawObject ());
         Texture2D backgroundTex = new Texture2D (64, 64, TextureFormat.ARGB32, false);
         backgroundTex.LoadImage (backgroundByteImage);

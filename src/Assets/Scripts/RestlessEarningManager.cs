@@ -22,22 +22,22 @@ public class RestlessEarningManager : MonoBehaviour {
 
     private DateTime exitDateTime;
     private DateTime backDateTime;
-    private int minutsElapsed;
+    private int minutesElapsed;
     private int coinsEarned;
 
     public static bool offlineEarningPanelActive;
 
     private void Start() {
         backDateTime = DateTime.Now;
-        long temp;
-        if (!long.TryParse (PPM.LoadExitTime (), out temp)) {
-            temp = backDateTime.ToBinary ();
+        long exitTimeBinary;
+        if (!long.TryParse (PPM.LoadExitTime (), out exitTimeBinary)) {
+            exitTimeBinary = backDateTime.ToBinary ();
         }
-        exitDateTime = DateTime.FromBinary (temp);
+        exitDateTime = DateTime.FromBinary (exitTimeBinary);
 
         TimeSpan difference = backDateTime.Subtract(exitDateTime);
-        minutsElapsed = (int)difference.TotalMinutes;
-        if (minutsElapsed > 0) {
+        minutesElapsed = (int)difference.TotalMinutes;
+        if (minutesElapsed > 0) {
             Invoke ("ShowOfflinePanel", 1.0f);
             offlineEarningPanelActive = true;
         } else {
@@ -45,14 +45,14 @@ public class RestlessEarningManager : MonoBehaviour {
             GC.DisableCG (EARNINGPANEL_CG);
         }
 
-        InvokeRepeating ("SaveTimeEachMinut", 1.0f, 60.0f);
+        InvokeRepeating ("SaveTimeEachMinute", 1.0f, 60.0f);
         
     }
 
     private void ShowOfflinePanel() {
         GC.EnableCG (EARNINGPANEL_CG);
 
-        coinsEarned = (UpgradeManager.restlessMultiplier * minutsElapsed < maxEarnedCoins ? UpgradeManager.restlessMultiplier * minutsElapsed : maxEarnedCoins);
+        coinsEarned = (UpgradeManager.restlessMultiplier * minutesElapsed < maxEarnedCoins ? UpgradeManager.restlessMultiplier * minutesElapsed : maxEarnedCoins);
         TM.UpdateOfflinePanelTexts (coinsEarned);
     }
 
@@ -70,7 +70,7 @@ public class RestlessEarningManager : MonoBehaviour {
         Invoke ("EnableSpinning", 0.2f);
     }
 
-    private void SaveTimeEachMinut() {
+    private void SaveTimeEachMinute() {
         exitDateTime = DateTime.Now;
         PPM.SaveExitTime (exitDateTime.ToBinary().ToString ());
     }

@@ -94,9 +94,9 @@ public class UpgradeManager : MonoBehaviour
 		
 		GameObject SpeedShopButtonArrow = SpeedShopButton.transform.GetChild(1).gameObject;
 		
-		Color cArrow = SpeedShopButtonArrow.GetComponent<Image>().color;
-		cArrow.a = 0;
-		SpeedShopButtonArrow.GetComponent<Image>().color = cArrow;
+		Color speedArrowColor = SpeedShopButtonArrow.GetComponent<Image>().color;
+		speedArrowColor.a = 0;
+		SpeedShopButtonArrow.GetComponent<Image>().color = speedArrowColor;
 		
 		PurchaseGreaseButton.onClick.AddListener(TryUpgradeGrease);
 		
@@ -108,9 +108,9 @@ public class UpgradeManager : MonoBehaviour
 		TM.UpdateGreaseUpgradeTexts();
 		
 		GameObject GreaseShopButtonArrow = GreaseShopButton.transform.GetChild(1).gameObject;
-		Color cArrow1 = GreaseShopButtonArrow.GetComponent<Image>().color;
-		cArrow1.a = 0;
-		GreaseShopButtonArrow.GetComponent<Image>().color = cArrow1;
+		Color greaseArrowColor = GreaseShopButtonArrow.GetComponent<Image>().color;
+		greaseArrowColor.a = 0;
+		GreaseShopButtonArrow.GetComponent<Image>().color = greaseArrowColor;
 		
 		PurchaseRestlessButton.onClick.AddListener(TryUpgradeRestless);
 		
@@ -122,9 +122,9 @@ public class UpgradeManager : MonoBehaviour
 		TM.UpdateRestlessUpgradeTexts();
 		
 		GameObject RestlessShopButtonArrow = RestlessShopButton.transform.GetChild(1).gameObject;
-		Color cArrow2 = RestlessShopButtonArrow.GetComponent<Image>().color;
-		cArrow2.a = 0;
-		RestlessShopButtonArrow.GetComponent<Image>().color = cArrow2;
+		Color restlessArrowColor = RestlessShopButtonArrow.GetComponent<Image>().color;
+		restlessArrowColor.a = 0;
+		RestlessShopButtonArrow.GetComponent<Image>().color = restlessArrowColor;
 	}
 
 	public Color Parse(string hexstring)
@@ -165,9 +165,9 @@ public class UpgradeManager : MonoBehaviour
 	
 	IEnumerator AnimateSpeedArrow(){
 		GameObject SpeedShopButtonArrow = SpeedShopButton.transform.GetChild(1).gameObject;
-		Color cArrow = SpeedShopButtonArrow.GetComponent<Image>().color;
-		cArrow.a = 1;
-		SpeedShopButtonArrow.GetComponent<Image>().color = cArrow;
+		Color arrowColor = SpeedShopButtonArrow.GetComponent<Image>().color;
+		arrowColor.a = 1;
+		SpeedShopButtonArrow.GetComponent<Image>().color = arrowColor;
 		float dist = 3;
 		angleSpeed = 0;
 		while(PPM.LoadCoinsAmount() >= speedUpgradePrice){
@@ -176,16 +176,16 @@ public class UpgradeManager : MonoBehaviour
 			new Vector3(0, dist * Mathf.Sin(angleSpeed), 0);
 			yield return new WaitForSeconds(0.001f);
 		}
-		cArrow.a = 0;
-		SpeedShopButtonArrow.GetComponent<Image>().color = cArrow;
+		arrowColor.a = 0;
+		SpeedShopButtonArrow.GetComponent<Image>().color = arrowColor;
 		yield return null;
 		
 	}
 	IEnumerator AnimateGreaseArrow(){
 		GameObject GreaseShopButtonArrow = GreaseShopButton.transform.GetChild(1).gameObject;
-		Color cArrow = GreaseShopButtonArrow.GetComponent<Image>().color;
-		cArrow.a = 1;
-		GreaseShopButtonArrow.GetComponent<Image>().color = cArrow;
+		Color arrowColor = GreaseShopButtonArrow.GetComponent<Image>().color;
+		arrowColor.a = 1;
+		GreaseShopButtonArrow.GetComponent<Image>().color = arrowColor;
 		float dist = 3;
 		angleGrease = 0;
 		while(PPM.LoadCoinsAmount() >= greaseUpgradePrice){
@@ -194,17 +194,17 @@ public class UpgradeManager : MonoBehaviour
 			new Vector3(0, dist * Mathf.Sin(angleGrease), 0);
 			yield return new WaitForSeconds(0.001f);
 		}
-		cArrow.a = 0;
-		GreaseShopButtonArrow.GetComponent<Image>().color = cArrow;
+		arrowColor.a = 0;
+		GreaseShopButtonArrow.GetComponent<Image>().color = arrowColor;
 		yield return null;
 	
 	}
 	
 	IEnumerator AnimateRestlessArrow(){
 		GameObject RestlessShopButtonArrow = RestlessShopButton.transform.GetChild(1).gameObject;
-		Color cArrow = RestlessShopButtonArrow.GetComponent<Image>().color;
-		cArrow.a = 1;
-		RestlessShopButtonArrow.GetComponent<Image>().color = cArrow;
+		Color arrowColor = RestlessShopButtonArrow.GetComponent<Image>().color;
+		arrowColor.a = 1;
+		RestlessShopButtonArrow.GetComponent<Image>().color = arrowColor;
 		float dist = 3;
 		angleRestless = 0;
 		while(PPM.LoadCoinsAmount() >= restlessUpgradePrice){
@@ -213,8 +213,8 @@ public class UpgradeManager : MonoBehaviour
 			new Vector3(0, dist * Mathf.Sin(angleRestless), 0);
 			yield return new WaitForSeconds(0.001f);
 		}
-		cArrow.a = 0;
-		RestlessShopButtonArrow.GetComponent<Image>().color = cArrow;
+		arrowColor.a = 0;
+		RestlessShopButtonArrow.GetComponent<Image>().color = arrowColor;
 		yield return null;
 	}
 
