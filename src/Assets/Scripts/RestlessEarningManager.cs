@@ -82,7 +82,7 @@ public class RestlessEarningManager : MonoBehaviour {
     void Update() {
         // Maybe Close button on android device is pressed
         if (Input.GetKeyDown (KeyCode.Escape)) {
-            exitDateTime = System.DateTime.Now;
+            exitDateTime = DateTime.Now;
             PPM.SaveExitTime (exitDateTime.ToBinary ().ToString ());
             Application.Quit ();
         }

@@ -77,16 +77,13 @@ public class ShopManager : MonoBehaviour {
 		byte b = byte.Parse(hexstring.Substring(4, 2), System.Globalization.NumberStyles.HexNumber);
 
 		//package that in a Color struct
-		return (Color)new Color32(r, g, b, 255);
+		return new Color32(r, g, b, 255);
 	}
 
     public void initAppColors() {
-        string color1 = (string)Global.settings.appColors ["colorBackground1"];
-        string color2 = (string)Global.settings.appColors ["colorBackground2"];
-        string color3 = (string)Global.settings.appColors ["colorBackground3"];
-        colorBG1 = (Color32)Parse (color1);
-        colorBG2 = (Color32)Parse (color2);
-        colorBG3 = (Color32)Parse (color3);
+        colorBG1 = Parse (Global.settings.appColors["colorBackground1"]);
+        colorBG2 = Parse (Global.settings.appColors["colorBackground2"]);
+        colorBG3 = Parse (Global.settings.appColors["colorBackground3"]);
 
     }
 	#endregion

@@ -63,7 +63,7 @@ public class SpinnerShopManager : MonoBehaviour
     }
     void Update()
     {
-        LevelFillImage.fillAmount += ((float)SpinnerControl.angularVelocity / 500000) / (float)spinnerLevel;
+        LevelFillImage.fillAmount += ((float)SpinnerControl.angularVelocity / 500000) / spinnerLevel;
         if (LevelFillImage.fillAmount == 1 && !levelAdded)
         {
             spinnerLevel++;
@@ -115,7 +115,7 @@ public class SpinnerShopManager : MonoBehaviour
                 texture.LoadImage(bytes);
                 Sprite sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f), 100);
 
-                transform.GetChild(i).transform.GetChild(0).GetComponent<Image>().sprite = sprite;
+                transform.GetChild(i).GetChild(0).GetComponent<Image>().sprite = sprite;
                 Spinners[i] = transform.GetChild(i).gameObject;
             }
             else

@@ -114,11 +114,9 @@ public class TextManager : MonoBehaviour
     }
 	
 	public void initText(){
-		string colorTextLightString = (String)Global.settings.appColors["colorTextLight"];
-		string colorTextDarkString = (String)Global.settings.appColors["colorTextDark"];
 		
-		colorTextLight = (Color32)Parse(colorTextLightString);
-		colorTextDark = (Color32)Parse(colorTextDarkString);
+		colorTextLight = Parse(Global.settings.appColors["colorTextLight"]);
+		colorTextDark = Parse(Global.settings.appColors["colorTextDark"]);
 
 		SpeedometerText.color = colorTextDark;
 		CoinsText.color = colorTextDark;
@@ -246,7 +244,7 @@ public class TextManager : MonoBehaviour
 	{
 		if(Global.settings.allText != null){
 			SpeedLevelText.text = Global.settings.allText["spinnerSpeeder"].Value + " ("+ UpgradeManager.speedLevel + ")";
-			SpeedExplainText.text = (String)Global.settings.allText["increasesMaximumSpeed"];
+			SpeedExplainText.text = Global.settings.allText["increasesMaximumSpeed"];
 			UpgradeText1.text = Global.settings.allText["upgrade"].Value;
 		}
 		
@@ -266,7 +264,7 @@ public class TextManager : MonoBehaviour
 	{
 		if(Global.settings.allText != null){
 			GreaseLevelText.text = Global.settings.allText["greaseTheWheels"].Value + " ("+ UpgradeManager.greaseLevel + ")";
-			GreaseExplainText.text = (String)Global.settings.allText["lessFrictionForLongerSpins"];
+			GreaseExplainText.text = Global.settings.allText["lessFrictionForLongerSpins"];
 			UpgradeText2.text = Global.settings.allText["upgrade"].Value;
 		}
 		

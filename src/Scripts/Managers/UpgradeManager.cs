@@ -58,13 +58,10 @@ public class UpgradeManager : MonoBehaviour
 	float angleRestless;
 	
 	public void initThemeColors(){
-		string color1 = (System.String)Global.settings.appColors["colorBackground1"];
-		string color2 = (System.String)Global.settings.appColors["colorBackground2"];
-		string color3 = (System.String)Global.settings.appColors["colorBackground3"];
 		
-		Color colorBackground1 = Parse(color1);
-		Color colorBackground2 = Parse(color2);
-		Color colorBackground3 = Parse(color3);
+		Color colorBackground1 = Parse(Global.settings.appColors["colorBackground1"]);
+		Color colorBackground2 = Parse(Global.settings.appColors["colorBackground2"]);
+		Color colorBackground3 = Parse(Global.settings.appColors["colorBackground3"]);
 		
 		SpinnerShopButton.GetComponent<Image>().color = colorBackground1;
 		SpeedShopButton.GetComponent<Image>().color = colorBackground2;
