@@ -30,7 +30,7 @@ public class PlayerPrefsManager : MonoBehaviour {
     }
     #endregion
 
-    #region "METODS FOR PLAYERPREFS FOR ShopManager Script"
+    #region "METODS FOR PLAYERPREFS FOR SpinnerShopManager Script"
     public int LoadSpinnerUnlocked(int index) {
         return PlayerPrefs.GetInt ("SPINNERUNLOCKED" + index);
     }
@@ -40,7 +40,7 @@ public class PlayerPrefsManager : MonoBehaviour {
     }
     #endregion
 
-    #region "METODS FOR PLAYERPREFS FOR Upgrade Manager Script"
+    #region "METODS FOR PLAYERPREFS FOR SpinnerShopManager Script"
     public int LoadSpinnerLevel() {
         return PlayerPrefs.GetInt ("SPINNERLEVEL");
     }
